@@ -1,0 +1,9 @@
+namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing.Models
+{
+    public class FolderDialogModel
+    {
+        public string Title { get; set; }
+        public string NodeId { get; set; }
+        public string Name { get; set; }
+    }
+}

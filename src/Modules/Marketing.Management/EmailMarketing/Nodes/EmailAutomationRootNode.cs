@@ -1,0 +1,38 @@
+using System.Linq;
+using Norrovia.Core.UI.Icons;
+using Norrovia.Management.Actions;
+using Norrovia.Management.Common;
+using CoreUiActions = Norrovia.Core.UI.Actions;
+using DwTranslator = Norrovia.SystemTools.Translator;
+
+namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
+{
+    public class EmailAutomationRootNode : PermissionNode
+    {
+	    public const string SystemName = "EMAIL_Automation";
+	    internal static readonly string PermissionId = $"{Marketing.PermissionId}/{EmailRootNode.NodeId}/Automation";
+
+        internal static readonly string NodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, SystemName);
+
+        public EmailAutomationRootNode() : base(PermissionId, Marketing.PermissionId)
+        {
+            Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
+            Title = DwTranslator.Translate("Automation");
+            Icon = KnownIcon.NewsLetter;
+            HasNodes = true;
+
+            Actions = GetActions();
+            HasActions = Actions.Any();
+
+            DefaultAction = new OpenChildNodesScreenAction(Marketing.PermissionId, Id, Title);
+        }
+
+        private System.Collections.Generic.IEnumerable<CoreUiActions.Action> GetActions()
+        {
+            var actions = new System.Collections.Generic.List<CoreUiActions.Action>();
+            actions.AddRange(GetPermissionAction());
+
+            return actions;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Norrovia.Core.UI.Actions;
+using Norrovia.Core.UI.Icons;
+using Norrovia.Management.Common;
+using Norrovia.Management.Actions;
+using System.Collections.Generic;
+using System.Linq;
+using Norrovia.SystemTools;
+using Norrovia.Security.Permissions;
+using Norrovia.Configuration;
+
+namespace Norrovia.Management.Marketing.Nodes
+{
+    public class InsightNode : PermissionNode
+    {
+        private static readonly string PermissionId = "Marketing/INSIGHTS";
+        public InsightNode() : base(PermissionId, "Marketing", true)
+        {
+            string translation = Translator.Translate("Insights");
+            Id = MarketingNavigator.GetNodeIdFromPath("INSIGHTS");
+            Title = translation;
+            Icon = Core.UI.Icons.KnownIcon.Googleanalytics;
+            HasNodes = false;
+            Actions = GetActions();
+            HasActions = Actions.Any();
+
+            DefaultAction = new OpenChildNodesScreenAction("Marketing", Id, translation);
+            DefaultAction = new Management.Actions.OpenScreenAction("/Admin/Module/OMC/Reports/ViewInsights.aspx");
+        }
+
+        private IEnumerable<Action> GetActions()
+        {
+            List<Action> actions = new List<Action>();
+
+            bool renewAction = false;
+
+            actions.AddRange(base.GetPermissionAction(renewAction: renewAction));
+
+            return actions;
+        }
+    }
+}
