@@ -580,28 +580,28 @@ namespace Norrovia.Management.Marketing
                         {
                             if ((selectMode ?? MarketingNodeType.EmailDraftFolder).HasFlag(MarketingNodeType.EmailDraftFolder))
                             {
-                                nodesList.Add(new EmailSystemFolderDraftNode(path, folderObj, asSelection: true));
+                                nodesList.Add(new EmailSystemFolderDraftNode(path, folderObj, calculateEmailsCount: true));
                             }
                         }
                         else if (EmailFolder.IsScheduledSystemFolder(folderObj))
                         {
                             if ((selectMode ?? MarketingNodeType.EmailScheduledFolder).HasFlag(MarketingNodeType.EmailScheduledFolder))
                             {
-                                nodesList.Add(new EmailSystemFolderScheduledNode(path, folderObj, asSelection: true));
+                                nodesList.Add(new EmailSystemFolderScheduledNode(path, folderObj, calculateEmailsCount: true));
                             }
                         }
                         else if (EmailFolder.IsSplitTestSystemFolder(folderObj))
                         {
                             if ((selectMode ?? MarketingNodeType.EmailSplitTestFolder).HasFlag(MarketingNodeType.EmailSplitTestFolder))
                             {
-                                nodesList.Add(new EmailSystemFolderSplitTestNode(path, folderObj, asSelection: true));
+                                nodesList.Add(new EmailSystemFolderSplitTestNode(path, folderObj, calculateEmailsCount: true));
                             }
                         }
                         else if (EmailFolder.IsSentSystemFolder(folderObj))
                         {
                             if ((selectMode ?? MarketingNodeType.EmailSentFolder).HasFlag(MarketingNodeType.EmailSentFolder))
                             {
-                                nodesList.Add(new EmailSystemFolderSentNode(path, folderObj, asSelection: true));
+                                nodesList.Add(new EmailSystemFolderSentNode(path, folderObj, calculateEmailsCount: true));
                             }
                         }
                         else if ((selectMode ?? MarketingNodeType.EmailFolder).HasFlag(MarketingNodeType.EmailFolder))
@@ -834,11 +834,11 @@ namespace Norrovia.Management.Marketing
                     Current = gridRequest.PageIndex,
                     Rows = emails.Select(email => new
                     {
-                        id = email.ID.ToString(),
-                        subject = email.Subject,
-                        name = email.SenderName,
-                        date = string.Format("{0:ddd, dd MMM yyyy HH':'mm}", email.CreatedDate),
-                        status = GetEmailStateLabel(email)
+                        Id = email.ID.ToString(),
+                        Subject = email.Subject,
+                        SenderName = email.SenderName,
+                        CreatedDate = string.Format("{0:ddd, dd MMM yyyy HH':'mm}", email.CreatedDate),
+                        State = GetEmailStateLabel(email)
                     })
                 };
             }

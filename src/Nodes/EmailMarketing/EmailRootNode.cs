@@ -16,7 +16,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public EmailRootNode() : base(PermissionId, "Marketing", useNew: true)
         {
             string title = Translator.Translate("Email Marketing");
-            Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.EmailNodePath);
+            Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.EmailMarketingRootNodeId);
             Title = title;
             Icon = KnownIcon.Print;
             HasNodes = true;

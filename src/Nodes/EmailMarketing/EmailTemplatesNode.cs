@@ -10,7 +10,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     public class EmailTemplatesNode : PermissionNode
     {
         private static readonly string PermissionId = "Marketing/EMAIL/TEMPLATES";
-        internal static readonly string TemplatesNodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailNodePath, (-2).ToString());
+        internal static readonly string TemplatesNodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, (-2).ToString());
 
         public EmailTemplatesNode() : base(PermissionId, "Marketing",  true)
         {
@@ -23,7 +23,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             string url = string.Format("/Admin/Module/OMC/Emails/EmailsList.aspx?folderId={0}&AllEmailTemplates=true&topFolderId={1}", -2, -2);
             var screenAction = new OpenScreenAction(url)
             {
-                Ancestors = new string[] { MarketingNavigator.EmailNodePath, Id }
+                Ancestors = new string[] { MarketingNavigator.EmailMarketingRootNodeId, Id }
             };
             DefaultAction = screenAction;
         }

@@ -15,7 +15,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     public class EmailTopLevelFoldersRootNode : PermissionNode
     {
         private static readonly string PermissionId = "Marketing/EMAIL/Campaigns";
-        internal static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailNodePath, MarketingNavigator.EmailCampaignsNodePath);
+        internal static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, MarketingNavigator.EmailMarketingTopLevelFoldersRootNodeId);
 
         public EmailTopLevelFoldersRootNode() : base(PermissionId, "Marketing",  true)
         {
@@ -74,7 +74,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 IsDefault = true;
             }
 
-            this.Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath(MarketingNavigator.EmailNodePath, folder.ID.ToString()));
+            this.Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, folder.ID.ToString()));
             this.Title = folderName;
             this.Icon = KnownIcon.EmailHtml;
             HasNodes = true;
@@ -82,7 +82,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             HasActions = Actions.Any();
 
             OpenScreenAction action = new OpenScreenAction(string.Format("/Admin/Module/OMC/Emails/EmailsList.aspx?folderId=&topFolderId={0}&isShowTopFolderEmails=true", folder.ID));
-            action.Ancestors = new[] { MarketingNavigator.EmailNodePath, Id };
+            action.Ancestors = new[] { MarketingNavigator.EmailMarketingRootNodeId, Id };
 
             DefaultAction = action;
         }
@@ -93,7 +93,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
             if (HasAccess(Security.Permissions.PermissionLevel.Create))
             {
-                actions.Add(EmailNode.NewEmailAction(newsletter: null ,topFolderId: folder.ID));
+                actions.Add(EmailNode.NewEmailAction(folderId: null ,topFolderId: folder.ID));
                 actions.Add(EmailFolderNode.CreateFolderAction(Id));
             }
             if (HasAccess(Security.Permissions.PermissionLevel.Read))

@@ -55,9 +55,9 @@ namespace Norrovia.Management.Marketing.Dialogs
                 mode = Converter.ToInt32(Request["mode"]);
             }
             bool? multiSelect = null;
-            if (!string.IsNullOrEmpty(Request["multiSelect"]))
+            if (!string.IsNullOrEmpty(Request["isMultiselect"]))
             {
-                multiSelect = Converter.ToBoolean(Request["multiSelect"]);
+                multiSelect = Converter.ToBoolean(Request["isMultiselect"]);
             }
 
             return Select(Request["title"], Request["root"], mode, multiSelect);

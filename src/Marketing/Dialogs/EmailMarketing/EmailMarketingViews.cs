@@ -2,13 +2,11 @@ using Norrovia.AspNet;
 using Norrovia.AspNet.Views;
 using Norrovia.Core.UI.Icons;
 using Norrovia.Management.Marketing.Dialogs.EmailMarketing.Models;
-using Norrovia.Management.Suggestions;
 using Norrovia.Management.Users;
 using Norrovia.SystemTools;
 using Norrovia.UI.Elements;
 using Norrovia.UI.Elements.Actions;
 using Norrovia.UI.Elements.Displays;
-using Norrovia.UI.Elements.Feedback.Modals;
 using Norrovia.UI.Elements.Inputs;
 using Norrovia.UI.Elements.Layouts;
 using Norrovia.UI.Elements.Screens;
@@ -16,7 +14,7 @@ using System.Collections.Generic;
 
 namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
 {
-    public class EmailMarketingViews : ElementViews
+    public partial class EmailMarketingViews : ElementViews
     {
         public Dialog CreateFolder()
         {

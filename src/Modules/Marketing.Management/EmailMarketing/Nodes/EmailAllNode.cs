@@ -14,9 +14,9 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     public class EmailAllNode : PermissionNode
     {
         private static readonly string PermissionId = $"Marketing/EMAIL/ALLEMAILS";
-        internal static readonly string AllNodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, EmailFolder.EmailsMessageFolderIDAll.ToString());
+        internal static readonly string AllNodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, EmailFolder.EmailsMessageFolderIDAll.ToString());
 
-        public EmailAllNode() : base(PermissionId, Marketing.PermissionId)
+        public EmailAllNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(AllNodePath);
             Title = $"{Translator.Translate("All emails")} ({Email.GetEmails().Count})";
@@ -29,7 +29,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             var newsletterListUrl = string.Format("/Admin/Module/OMC/Emails/EmailsList.aspx?folderId={0}&AllEmails=true&topFolderId={0}", EmailFolder.EmailsMessageFolderIDAll);
             DefaultAction = new OpenScreenAction(newsletterListUrl)
             {
-                Ancestors = new[] { EmailRootNode.NodeId, Id }
+                Ancestors = new[] { MarketingNavigator.EmailMarketingRootNodeId, Id }
             };
         }
 

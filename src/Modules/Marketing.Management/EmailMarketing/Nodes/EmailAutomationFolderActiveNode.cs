@@ -16,9 +16,9 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public const string SystemName = "AutomationActive";
 	    internal static readonly string PermissionId = $"{EmailAutomationRootNode.PermissionId}/{SystemName}";
 
-        public static readonly string NodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, EmailAutomationRootNode.SystemName, SystemName);
+        public static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, EmailAutomationRootNode.SystemName, SystemName);
 
-        public EmailAutomationFolderActiveNode() : base(PermissionId, Marketing.PermissionId)
+        public EmailAutomationFolderActiveNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
             Title = DwTranslator.Translate("Active");

@@ -13,9 +13,9 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public const string SystemName = "AutomationDrafts";
 	    internal static readonly string PermissionId = $"{EmailAutomationRootNode.PermissionId}/{SystemName}";
 
-        public static readonly string NodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, EmailAutomationRootNode.SystemName, SystemName);
+        public static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, EmailAutomationRootNode.SystemName, SystemName);
 
-        public EmailAutomationFolderDraftNode() : base(PermissionId, Marketing.PermissionId)
+        public EmailAutomationFolderDraftNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
             Title = DwTranslator.Translate("Drafts");

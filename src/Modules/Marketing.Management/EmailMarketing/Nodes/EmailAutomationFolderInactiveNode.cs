@@ -13,9 +13,9 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public const string SystemName = "AutomationInactive";
 	    internal static readonly string PermissionId = $"{EmailAutomationRootNode.PermissionId}/{SystemName}";
 
-        public static readonly string NodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, EmailAutomationRootNode.SystemName, SystemName);
+        public static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, EmailAutomationRootNode.SystemName, SystemName);
 
-        public EmailAutomationFolderInactiveNode() : base(PermissionId, Marketing.PermissionId)
+        public EmailAutomationFolderInactiveNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
             Title = DwTranslator.Translate("Inactive");

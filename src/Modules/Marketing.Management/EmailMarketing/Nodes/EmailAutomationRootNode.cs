@@ -10,11 +10,11 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     public class EmailAutomationRootNode : PermissionNode
     {
 	    public const string SystemName = "EMAIL_Automation";
-	    internal static readonly string PermissionId = $"{Marketing.PermissionId}/{EmailRootNode.NodeId}/Automation";
+	    internal static readonly string PermissionId = $"{MarketingNavigator.SystemName}/{MarketingNavigator.EmailMarketingRootNodeId}/Automation";
 
-        internal static readonly string NodePath = MarketingNavigator.MakePath(EmailRootNode.NodeId, SystemName);
+        internal static readonly string NodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, SystemName);
 
-        public EmailAutomationRootNode() : base(PermissionId, Marketing.PermissionId)
+        public EmailAutomationRootNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
             Title = DwTranslator.Translate("Automation");
@@ -24,7 +24,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             Actions = GetActions();
             HasActions = Actions.Any();
 
-            DefaultAction = new OpenChildNodesScreenAction(Marketing.PermissionId, Id, Title);
+            DefaultAction = new OpenChildNodesScreenAction(MarketingNavigator.SystemName, Id, Title);
         }
 
         private System.Collections.Generic.IEnumerable<CoreUiActions.Action> GetActions()

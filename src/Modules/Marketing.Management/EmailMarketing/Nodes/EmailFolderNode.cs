@@ -45,7 +45,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 {
                     Title = DwTranslator.Translate("Edit folder"),
                     Icon = KnownIcon.PencilEditSquare,
-                    OnSubmitted = new RefreshNavigatorNodeAction(Marketing.PermissionId, MarketingNavigator.GetNodeIdFromPath(path))
+                    OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, MarketingNavigator.GetNodeIdFromPath(path))
                     {
                         ForceExpandNode = true,
                         ChildNodeToSelect = "{NodeId}"
@@ -69,7 +69,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             string msg = DwTranslator.Translate("Are you sure you want to delete %%?", "%%", folder.Name);
             string parentNodeId = MarketingNavigator.GetNodeIdFromPath(parentPath);
 
-            var refreshNavigatorAction = new RefreshNavigatorNodeAction(Marketing.PermissionId, parentNodeId)
+            var refreshNavigatorAction = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, parentNodeId)
             {
                 ChildNodeToSelect = MarketingNavigator.GetNodeIdFromPath(parentPath),
                 ForceExpandNode = true,
@@ -99,7 +99,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             {
                 Title = DwTranslator.Translate("Create new folder"),
                 Icon = KnownIcon.AngleDoubleRight,
-                OnSubmitted = new RefreshNavigatorNodeAction(Marketing.PermissionId, entry)
+                OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, entry)
                 {
                     ForceExpandNode = true,
                     ChildNodeToSelect = "{NodeId}",
@@ -206,7 +206,7 @@ WITH items AS (
 ) SELECT[Path] FROM items where FolderId = {1}", topFolderId, folderId)) as string;
             }
 
-            path = MarketingNavigator.MakePath(EmailRootNode.NodeId, topFolderId.ToString(), path);
+            path = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, topFolderId.ToString(), path);
             return path;
         }
     }

@@ -111,7 +111,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 Parameters = new
                 {
                     id = "{id}",
-                    provider = "{provider}"
+                    providerName = "{provider}"
                 },
                 OnSuccess = EditEmail("{EmailId}", "{EmailFolderId}", "{EmailTopFolderId}", true),
                 ShowError = true

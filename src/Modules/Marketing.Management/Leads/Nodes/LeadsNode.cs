@@ -23,7 +23,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
         /// </summary>
         /// <param name="nodeType">Represents type of <see cref="LeadsNode"/></param>
         /// <param name="state">lead state</param>
-        public LeadsNode(MarketingNodeType nodeType, string state = "") : base(CreateNodePath(nodeType, state), Marketing.PermissionId)
+        public LeadsNode(MarketingNodeType nodeType, string state = "") : base(CreateNodePath(nodeType, state), MarketingNavigator.SystemName)
         {
             string title = "";
             string path = "";
@@ -105,7 +105,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
         /// <summary>
         /// Initializes a new instance of the <see cref="LeadStatesRootNode"/> class.
         /// </summary>
-        public LeadStatesRootNode() : base(PermissionId, Marketing.PermissionId)
+        public LeadStatesRootNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath("LEADS", NodeSystemName));
             Title = DwTranslator.Translate("Lead states");
@@ -115,7 +115,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
             Actions = GetPermissionAction();
             HasActions = Actions.Any();
 
-            DefaultAction = new OpenChildNodesScreenAction(Marketing.PermissionId, Id, Title);
+            DefaultAction = new OpenChildNodesScreenAction(MarketingNavigator.SystemName, Id, Title);
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
         /// <summary>
         /// Initializes a new instance of the <see cref="ExcludedCompaniesNode"/> class.
         /// </summary>
-        public ExcludedCompaniesNode() : base(PermissionId, Marketing.PermissionId)
+        public ExcludedCompaniesNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath("LEADS", NodeSystemName));
             Title = DwTranslator.Translate("Excluded companies");
