@@ -151,7 +151,14 @@ namespace Norrovia.Management.Marketing.Example
             }
             var requestContext = new RequestContext(context, routeData);
             var controller = ControllerBuilder.Current.GetControllerFactory().CreateController(requestContext, "Marketing");
-            controller.Execute(requestContext);
+            try
+            {
+                controller.Execute(requestContext);
+            }
+            catch (Exception exception)
+            {
+                return "status 500 " + exception.GetBaseException().Message + "\n";
+            }
             var response = (AdminHttpResponse)context.Response;
             return (response.StatusCode == 200 ? string.Empty : "status " + response.StatusCode + " " + response.StatusDescription + "\n") + response.Output + "\n";
         }
