@@ -64,9 +64,10 @@ namespace Norrovia.Management.Marketing.Example
 
         private string DescribeArea()
         {
+            IArea area = Area;
             var text = new StringBuilder();
-            text.AppendLine($"{Area.Name} | {Area.Title} | {Area.Color} | {Area.Image} | {Area.DefaultAction} | {Area.GetPermissionIdentifier().Key}");
-            foreach (var action in Area.Actions)
+            text.AppendLine($"{area.Name} | {area.Title} | {area.Color} | {area.Image} | {area.DefaultAction} | {Area.GetPermissionIdentifier().Key}");
+            foreach (var action in ((IAreaContextMenu)Area).Actions)
             {
                 text.AppendLine(Describe(action));
             }
@@ -81,7 +82,7 @@ namespace Norrovia.Management.Marketing.Example
                 parameters["SelectMode"] = selectMode;
             }
             var text = new StringBuilder();
-            foreach (var node in Area.GetNodes(MarketingNavigator.GetNodeIdFromPath(path), parameters))
+            foreach (var node in Area.GetNodes(MarketingNavigator.GetNodeIdFromPath(path == "/" ? null : path), parameters))
             {
                 text.AppendLine($"{MarketingNavigator.GetPathFromNodeId(node.Id)} | {node.Title} | {(node.HasNodes ? "+" : "-")} | {Target(node.DefaultAction)}");
             }
@@ -150,6 +151,7 @@ namespace Norrovia.Management.Marketing.Example
                 return "404 " + url + "\n";
             }
             var requestContext = new RequestContext(context, routeData);
+            // An attribute route names its controller: the factory takes it from the route's match.
             var controller = ControllerBuilder.Current.GetControllerFactory().CreateController(requestContext, "Marketing");
             try
             {

@@ -358,10 +358,7 @@ namespace Norrovia.AspNet.Views
     {
         public ElementViewsAttribute(string path)
         {
-            Path = path;
         }
-
-        public string Path { get; }
     }
 
     // Finds <Name>Views for <Name>Controller and the method named like the view.

@@ -45,10 +45,7 @@ namespace Norrovia.Management
     {
         public NavigatorAttribute(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 
     public class GridViewRequest

@@ -30,8 +30,7 @@ namespace Norrovia.Security.Permissions
         Edit = 2,
         Create = 4,
         CreateList = 8,
-        Delete = 16,
-        All = Read | Edit | Create | CreateList | Delete
+        Delete = 16
     }
 
     public interface IPermissionControlled
