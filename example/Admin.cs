@@ -41,7 +41,7 @@ namespace Norrovia.Management.Marketing.Example
 
         public string Run(string commandLine)
         {
-            var words = commandLine.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            var words = commandLine.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
             string Word(int index) => words.Length > index ? words[index] : null;
             switch (words[0])
             {

@@ -1,5 +1,5 @@
 // Stand-in for the Norrovia platform, which is not to be had: email marketing data (top folders, folders,
-// emails, flows and flow folders) in in-memory stores, and the database, which the stand-in does not have.
+// emails, flows and flow folders) in in-memory stores, and the one database query of the module, answered from them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,19 +36,14 @@ namespace Norrovia.EmailMarketing
             return All.FirstOrDefault(folder => folder.ID == id);
         }
 
-        // A new top folder gets its four system folders.
+        // Stores the top folder and makes no folders: its caller moves the host's folders into it.
         public void Save()
         {
-            if (All.Contains(this))
+            if (!All.Contains(this))
             {
-                return;
+                ID = Store.NextId(All.Select(folder => folder.ID));
+                All.Add(this);
             }
-            ID = Store.NextId(All.Select(folder => folder.ID));
-            All.Add(this);
-            new EmailFolder { TopFolderID = ID, Name = "Drafts", SystemFolder = EmailSystemFolder.Drafts }.Save();
-            new EmailFolder { TopFolderID = ID, Name = "Scheduled", SystemFolder = EmailSystemFolder.Scheduled }.Save();
-            new EmailFolder { TopFolderID = ID, Name = "Split tests", SystemFolder = EmailSystemFolder.SplitTests }.Save();
-            new EmailFolder { TopFolderID = ID, Name = "Sent", SystemFolder = EmailSystemFolder.Sent }.Save();
         }
 
         public UnifiedPermissionIdentifier GetPermissionIdentifier()
@@ -265,10 +260,10 @@ namespace Norrovia.EmailMarketing
             return All.Count(email => email.TopFolderId == topFolderId && EmailFolder.GetEmailsFolderById(email.FolderId.ToString())?.Name == folderName);
         }
 
-        // Folder -1 and top folder -1 mean any (templates only where the top folder is theirs, -2).
+        // Folder -1 and top folder -1 or 0 mean any (templates only where the top folder is theirs, -2).
         private static IEnumerable<Email> Find(string searchText, int folderId, int topFolderId, bool excludeSystemFolders, EmailStateFilter stateFilter)
         {
-            return All.Where(email => (topFolderId == EmailFolder.EmailsMessageFolderIDAll ? !email.IsTemplate : email.TopFolderId == topFolderId)
+            return All.Where(email => (topFolderId == EmailFolder.EmailsMessageFolderIDAll || topFolderId == 0 ? !email.IsTemplate : email.TopFolderId == topFolderId)
                 && (folderId == EmailFolder.EmailsMessageFolderIDAll || email.FolderId == folderId)
                 && !(excludeSystemFolders && EmailFolder.IsSystemFolder(EmailFolder.GetEmailsFolderById(email.FolderId.ToString())))
                 && (stateFilter & email.State) != 0
@@ -393,13 +388,17 @@ namespace Norrovia.Modules.Common
 
 namespace Norrovia.Data
 {
-    // EmailFolderNode.MakePath sends T-SQL that only SQL Server runs, and no served package runs it:
-    // the stand-in has no database, and a scalar query answers null.
+    // EmailFolderNode.MakePath sends T-SQL that only SQL Server runs, and no served package runs it. The
+    // stand-in has no SQL engine: it keeps the arguments, and answers that one statement, the path of
+    // folder {1} of top folder {0}, from the email folders it holds: the folder ids from its level-0
+    // ancestor down to it, joined by '/'; null when that top folder holds no such folder.
     public class CommandBuilder
     {
+        internal object[] Arguments { get; private set; }
+
         public static CommandBuilder Create(string sql, params object[] arguments)
         {
-            return new CommandBuilder();
+            return new CommandBuilder { Arguments = arguments };
         }
     }
 
@@ -407,7 +406,14 @@ namespace Norrovia.Data
     {
         public static object ExecuteScalar(CommandBuilder command)
         {
-            return null;
+            var folder = EmailMarketing.EmailFolder.All.FirstOrDefault(item => item.ID == (int)command.Arguments[1]);
+            var path = folder?.ID.ToString();
+            while (folder != null && folder.ParentId != 0)
+            {
+                folder = EmailMarketing.EmailFolder.All.FirstOrDefault(item => item.ID == folder.ParentId);
+                path = folder?.ID + "/" + path;
+            }
+            return folder != null && folder.TopFolderID == (int)command.Arguments[0] ? path : null;
         }
     }
 }

@@ -99,7 +99,8 @@ namespace Norrovia.Management
 
         public static Action GetPermissionAction(IArea area)
         {
-            return Common.PermissionNode.PermissionsDialogAction(area.Name, "BackendLeftMenu");
+            var identifier = ((IPermissionControlled)area).GetPermissionIdentifier();
+            return Common.PermissionNode.PermissionsDialogAction(identifier.Key, identifier.Name);
         }
     }
 }
@@ -223,12 +224,10 @@ namespace Norrovia.Management.Actions
     {
         public OpenChildNodesScreenAction(string navigatorName, string nodeId, string title)
         {
-            NavigatorName = navigatorName;
             NodeId = nodeId;
             Title = title;
         }
 
-        public string NavigatorName { get; }
         public string NodeId { get; }
     }
 
@@ -247,10 +246,8 @@ namespace Norrovia.Management.Actions
     {
         public ConfirmMessageAction(string message)
         {
-            Message = message;
         }
 
-        public string Message { get; }
         public Action OnConfirm { get; set; }
     }
 
@@ -268,12 +265,8 @@ namespace Norrovia.Management.Actions
     {
         public RefreshNavigatorNodeAction(string navigatorName, string nodeId)
         {
-            NavigatorName = navigatorName;
-            NodeId = nodeId;
         }
 
-        public string NavigatorName { get; }
-        public string NodeId { get; }
         public string ChildNodeToSelect { get; set; }
         public bool ForceExpandNode { get; set; }
         public bool ExecuteActionBySelect { get; set; }
@@ -307,53 +300,37 @@ namespace Norrovia.Management.Actions
         public SetValueAction(string target, string value)
         {
             Target = target;
-            Value = value;
         }
 
         public string Target { get; set; }
-        public string Value { get; set; }
     }
 
     public class GridDataSourceUpdateAction : Action
     {
         public GridDataSourceUpdateAction(string gridId, string url)
         {
-            GridId = gridId;
-            Url = url;
         }
-
-        public string GridId { get; }
-        public string Url { get; }
     }
 
     public class GridFetchAction : Action
     {
         public GridFetchAction(string gridId)
         {
-            GridId = gridId;
         }
-
-        public string GridId { get; }
     }
 
     public class ElementHideAction : Action
     {
         public ElementHideAction(string selector)
         {
-            Selector = selector;
         }
-
-        public string Selector { get; }
     }
 
     public class ElementShowAction : Action
     {
         public ElementShowAction(string selector)
         {
-            Selector = selector;
         }
-
-        public string Selector { get; }
     }
 
     // Closes the modal dialog: writes the event name and the model as JSON.

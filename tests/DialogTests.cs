@@ -102,10 +102,10 @@ namespace Norrovia.Management.Marketing.Tests
         [Fact]
         public void SelectEmailOpensAtTheEmailsFolderAndGivesBackThePickedRow()
         {
-            var admin = Start(data => data["Emails"][0]["FolderId"] = 0);
+            var admin = Start();
             var row = admin.Items("EMAIL/1/9", null, null).Split('\n')[1].Trim();
 
-            Assert.Contains($"Hidden Id=\"selectedFolder\" Name=\"FolderNode\" Value=\"{Id("EMAIL/1")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail?emailId=1"));
+            Assert.Contains($"Hidden Id=\"selectedFolder\" Name=\"FolderNode\" Value=\"{Id("EMAIL/1/9/10")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail?emailId=4"));
             Assert.Contains($"Value=\"{Id("EMAIL/-1")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail"));
             var picked = Submitted(admin.Run("post " + Dialogs + "EmailMarketing/SelectEmail " + Form("Selected", HttpUtility.UrlEncode(row))));
             Assert.Equal(("7", "Offer of the week"), ((string)picked["SelectedEmailId"], (string)picked["SelectedEmailTitle"]));

@@ -69,15 +69,16 @@ namespace Norrovia.Management.Marketing.Tests
 
             Assert.Equal("total 1\n{\"Id\":\"7\",\"Subject\":\"Offer of the week\",\"SenderName\":\"Sales\",\"CreatedDate\":\"Sun, 08 Nov 2026 07:00\",\"State\":\"Drafts\"}\n",
                 admin.Items("EMAIL/1/9", null, null).Replace("\r", ""));
+            Assert.StartsWith("total 7", admin.Run("items EMAIL/EMAIL_Campaigns"));
         }
 
         [Fact]
         public void EmailListActionsOpenTheNodesOfTheirPath()
         {
             Start();
-            var ancestors = "[\"" + Id("EMAIL") + "\",\"" + Id("EMAIL/EMAIL_Campaigns") + "\",\"" + Id("EMAIL/1") + "\"]";
+            var ancestors = Norrovia.Core.Converter.Serialize(new[] { "EMAIL", "EMAIL/EMAIL_Campaigns", "EMAIL/1", "EMAIL/1/9", "EMAIL/1/9/10" }.Select(Id));
 
-            var refresh = (JavaScriptFunctionAction)EmailNode.RefreshEmailListAction(0, 1, false);
+            var refresh = (JavaScriptFunctionAction)EmailNode.RefreshEmailListAction(10, 1, false);
             var saveAsTemplate = (OpenDialogAction)EmailNode.SaveAsTemplate();
 
             Assert.Contains($"expandAncestors({ancestors}, {ancestors}, false)", refresh.Function);
@@ -124,6 +125,7 @@ namespace Norrovia.Management.Marketing.Tests
             Assert.All(Email.GetEmails(), email => Assert.Equal(topFolder.ID, email.TopFolderId));
             Assert.All(EmailFolder.GetAllEmailsFolders(), folder => Assert.Equal(topFolder.ID, folder.TopFolderID));
             Assert.StartsWith($"EMAIL/{topFolder.ID} | DefaultTopFolder | +", admin.Nodes("EMAIL/EMAIL_Campaigns", null));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8, 9 }.Select(id => $"EMAIL/{topFolder.ID}/{id}"), Paths(admin.Nodes($"EMAIL/{topFolder.ID}", null)).OrderBy(path => path.Length).ThenBy(path => path));
             Assert.DoesNotContain("Delete folder", admin.Actions($"EMAIL/{topFolder.ID}"));
         }
 
@@ -156,7 +158,7 @@ namespace Norrovia.Management.Marketing.Tests
             Assert.Equal(new[] { "Failed", "Sending", "Sent", "Scheduled", "Split Tests", "Scheduled", "Scheduled", "Recurring", "Drafts" }, states.Keys.Select(subject => rows[subject]));
             Assert.Equal(9, page.Total);
             Assert.Equal(new[] { "Split test", "Split test scheduled", "Scheduled", "Recurring" }, page.Rows.Select(row => (string)JObject.FromObject(row)["Subject"]));
-            Assert.Equal("total 2", Lines(admin.Items("EMAIL/2", null, "split")).First());
+            Assert.Equal("total 2", Lines(admin.Run("items EMAIL/2 1 split")).First());
         }
 
         [Fact]
