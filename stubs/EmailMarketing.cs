@@ -406,11 +406,11 @@ namespace Norrovia.Data
     {
         public static object ExecuteScalar(CommandBuilder command)
         {
-            var folder = EmailMarketing.EmailFolder.All.FirstOrDefault(item => item.ID == (int)command.Arguments[1]);
+            var folder = EmailMarketing.EmailFolder.GetEmailsFolderById(command.Arguments[1].ToString());
             var path = folder?.ID.ToString();
             while (folder != null && folder.ParentId != 0)
             {
-                folder = EmailMarketing.EmailFolder.All.FirstOrDefault(item => item.ID == folder.ParentId);
+                folder = EmailMarketing.EmailFolder.GetEmailsFolderById(folder.ParentId.ToString());
                 path = folder?.ID + "/" + path;
             }
             return folder != null && folder.TopFolderID == (int)command.Arguments[0] ? path : null;
