@@ -105,8 +105,12 @@ namespace Norrovia.Management.Marketing.Tests
             var admin = Start();
             var row = admin.Items("EMAIL/1/9", null, null).Split('\n')[1].Trim();
 
-            Assert.Contains($"Hidden Id=\"selectedFolder\" Name=\"FolderNode\" Value=\"{Id("EMAIL/1/9/10")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail?emailId=4"));
-            Assert.Contains($"Value=\"{Id("EMAIL/-1")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail"));
+            var opened = admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail?emailId=4");
+            Assert.Contains($"Hidden Id=\"selectedFolder\" Name=\"FolderNode\" Value=\"{Id("EMAIL/1/9/10")}\"", opened);
+            Assert.Contains("SelectedItem=\"4\"", opened);
+            var unselected = admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail");
+            Assert.Contains($"Value=\"{Id("EMAIL/-1")}\"", unselected);
+            Assert.Contains("SelectedItem=null", unselected);
             var picked = Submitted(admin.Run("post " + Dialogs + "EmailMarketing/SelectEmail " + Form("Selected", HttpUtility.UrlEncode(row))));
             Assert.Equal(("7", "Offer of the week"), ((string)picked["SelectedEmailId"], (string)picked["SelectedEmailTitle"]));
         }

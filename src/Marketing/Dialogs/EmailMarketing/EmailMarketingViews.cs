@@ -85,7 +85,7 @@ namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
             var builder = new ElementBuilderFactory<EmailDialogModel>();
 
             var dialogModel = Context.Controller.ViewData.Model as EmailDialogModel;
-            var selected = dialogModel.Selected;
+            var selected = dialogModel.SelectedEmailId;
 
             var autoLoad = !string.IsNullOrEmpty(dialogModel.FolderNode);
             var nodeId = string.Empty;
