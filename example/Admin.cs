@@ -50,13 +50,13 @@ namespace Norrovia.Management.Marketing.Example
                 case "nodes":
                     return Nodes(Word(1), Word(2));
                 case "actions":
-                    return Actions(Word(1));
+                    return Actions(Word(1) ?? "/");
                 case "items":
-                    return Items(Word(1), Word(2), Word(3));
+                    return Items(Word(1) ?? "/", Word(2), Word(3));
                 case "get":
-                    return Request("GET", Word(1), null);
+                    return Request("GET", Word(1) ?? "/", null);
                 case "post":
-                    return Request("POST", Word(1), Word(2));
+                    return Request("POST", Word(1) ?? "/", Word(2));
                 default:
                     return "unknown command: " + words[0] + "\n";
             }
@@ -104,6 +104,10 @@ namespace Norrovia.Management.Marketing.Example
         {
             var parameters = new Dictionary<string, string> { { "PageIndex", page ?? "1" }, { "SearchText", search ?? string.Empty } };
             var response = Area.GetItems(MarketingNavigator.GetNodeIdFromPath(path), parameters);
+            if (response == null)
+            {
+                return "no grid\n";
+            }
             var text = new StringBuilder();
             text.AppendLine("total " + response.Total);
             foreach (var row in response.Rows)

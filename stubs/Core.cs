@@ -73,7 +73,7 @@ namespace Norrovia.Core.UI.Icons
 {
     public enum KnownIcon
     {
-        None, Account, AccountMultiple, All, AngleDoubleRight, ArrowRightVariant, Ban, Bold, CallSplit, Clock, Delete,
+        None, Account, AccountMultiple, All, AngleDoubleRight, ArrowRightVariant, Ban, CallSplit, Clock, Delete,
         DocumentTemplate, Edit, EmailHtml, EmailOutbox, EmailSent, FileDocumentBox, FileType7, Folder, Googleanalytics,
         IconElectronicCampaign, IconEye, IconFile, IconFlow, IconPencilAlt, IconTrash, KnowledgebaseAdd, LeadApproved,
         Lock, Locked, MoveHorizontally, NewsLetter, NoArrows, PageLayoutBody, PencilEditSquare, Phone, Plus, Print,

@@ -28,6 +28,7 @@ namespace Norrovia.Management.Marketing.Tests
             Assert.Contains("Multiselect=True", required);
             Assert.Contains("Id=\"SelectedNameForDisplay\"\n        ! Required", required.Replace("\r", ""));
             Assert.Equal(Id("EMAIL/1"), (string)Submitted(admin.Run("post " + url + " " + Form("Selected", Id("EMAIL/1"))))["Selected"]);
+            Assert.Equal("404 /\n", admin.Run("get"));
         }
 
         [Fact]
@@ -111,6 +112,7 @@ namespace Norrovia.Management.Marketing.Tests
             var unselected = admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail");
             Assert.Contains($"Value=\"{Id("EMAIL/-1")}\"", unselected);
             Assert.Contains("SelectedItem=null", unselected);
+            Assert.Contains($"Value=\"{Id("EMAIL/-1")}\"", admin.Run("get " + Dialogs + "EmailMarketing/SelectEmail?emailId=99"));
             var picked = Submitted(admin.Run("post " + Dialogs + "EmailMarketing/SelectEmail " + Form("Selected", HttpUtility.UrlEncode(row))));
             Assert.Equal(("7", "Offer of the week"), ((string)picked["SelectedEmailId"], (string)picked["SelectedEmailTitle"]));
         }
@@ -159,7 +161,7 @@ namespace Norrovia.Management.Marketing.Tests
 
             Assert.Contains("! Max 255 characters", admin.Run("post " + Dialogs + "Reports/CreateFolder Folder=&Name=" + new string('a', 256)));
             Assert.Contains("! Invalid folder", admin.Run("post " + Dialogs + "Reports/CreateFolder Folder=..&Name=Outside"));
-            Assert.Contains("! Invalid folder", admin.Run("post " + Dialogs + "Reports/EditFolder Folder=&OldName=Campaigns&Name=../Outside"));
+            Assert.Contains("! Invalid folder", admin.Run("post " + Dialogs + "Reports/EditFolder Folder=..&OldName=Campaigns&Name=Outside"));
             Assert.Contains("! The folder '/System/OMC/Marketing reports//Missing' was not found.", admin.Run("post " + Dialogs + "Reports/EditFolder Folder=&OldName=Missing&Name=Found"));
             Assert.Equal(new[] { "Campaigns" }, Directory.GetDirectories(Path.Combine(Host.FilesFolder, "System/OMC/Marketing reports")).Select(Path.GetFileName));
         }

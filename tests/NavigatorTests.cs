@@ -53,13 +53,20 @@ namespace Norrovia.Management.Marketing.Tests
             var admin = Start();
 
             var topFolder = admin.Actions("EMAIL/1");
-            Assert.Contains("Create new email | /Admin/Module/OMC/Emails/EmailTypeSelect.aspx?&topFolderId=1", topFolder);
+            Assert.Contains("Create new email | /Admin/Module/OMC/Emails/EmailTypeSelect.aspx?folderId=&topFolderId=1", topFolder);
             Assert.Contains("Create new folder | /Admin/Marketing/Dialogs/EmailMarketing/CreateFolder?NodeId=" + Id("EMAIL/1"), topFolder);
             Assert.Contains("Delete folder | /Admin/Module/OMC/Task.ashx {\"DeleteTopFolder\":\"sys:1\"}", topFolder);
             var customFolder = admin.Actions("EMAIL/1/9");
             Assert.Contains("Edit folder | /Admin/Marketing/Dialogs/EmailMarketing/EditFolder?NodeId=" + Id("EMAIL/1/9") + "&name=Offers", customFolder);
             Assert.Contains("Delete folder | /Admin/Module/OMC/Task.ashx {\"DeleteEmailFolder\":\"sys:9\"}", customFolder);
-            Assert.StartsWith("OpenScreenAction | Create new email | /Admin/Module/OMC/Emails/EmailTypeSelect.aspx?&topFolderId=1", admin.Actions("EMAIL/1/1"));
+            Assert.StartsWith("OpenScreenAction | Create new email | /Admin/Module/OMC/Emails/EmailTypeSelect.aspx?folderId=1&topFolderId=1", admin.Actions("EMAIL/1/1"));
+            var reader = Start(data =>
+            {
+                data["User"] = new JObject { ["IsAdmin"] = false };
+                data["Permissions"] = new JObject { ["Marketing/REPORT/Campaigns"] = "Read", ["Marketing/EMAIL/Flows/1"] = "Read", ["Marketing/EMAIL/1"] = "Read" };
+            });
+            Assert.DoesNotContain("Rename folder", reader.Actions("REPORT/Campaigns"));
+            Assert.DoesNotContain("Edit folder", reader.Actions("EMAIL/EMAIL_Flows/1") + reader.Actions("EMAIL/1"));
         }
 
         [Fact]
@@ -179,6 +186,9 @@ namespace Norrovia.Management.Marketing.Tests
 
             Assert.Equal(new[] { "LEADS/States/Approved", "LEADS/States/Contacted", "LEADS/States/Qualified" }, Paths(admin.Nodes("LEADS/States", null)));
             Assert.Throws<ArgumentException>(() => new LeadsNode(MarketingNodeType.LeadsState, " "));
+            var ancestors = admin.Area.GetNodes(Id("LEADS"), null).Concat(admin.Area.GetNodes(Id("LEADS/States"), null)).ToDictionary(node => node.Title, node => (node.DefaultAction as OpenScreenAction)?.Ancestors);
+            Assert.Equal(new[] { "LEADS", "LEADS/PotentialLeads" }.Select(Id), ancestors["Potential leads"]);
+            Assert.Equal(new[] { "LEADS", "LEADS/States", "LEADS/States/Approved" }.Select(Id), ancestors["Approved"]);
         }
 
         [Fact]

@@ -96,7 +96,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 actions.Add(EmailNode.NewEmailAction(folderId: null ,topFolderId: folder.ID));
                 actions.Add(EmailFolderNode.CreateFolderAction(Id));
             }
-            if (HasAccess(Security.Permissions.PermissionLevel.Read))
+            if (HasAccess(Security.Permissions.PermissionLevel.Edit))
             {
                 actions.Add(EditFolderAction(folder.ID));
             }
@@ -128,7 +128,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             return new OpenScreenAction(string.Format("/Admin/Module/OMC/Emails/EditTopFolder.aspx?topFolderId={0}", folderId))
             {
                 Title = Translator.Translate("Edit folder"),
-                Icon = KnownIcon.Bold
+                Icon = KnownIcon.Edit
             };
         }
 

@@ -46,12 +46,12 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 actions.Add(CreateFolderAction(Id));
                 actions.Add(FlowNode.GetCreateFlowAction(folder.Id, path));
             }
-            if (HasAccess(PermissionLevel.Read))
+            if (HasAccess(PermissionLevel.Edit))
             {
                 actions.Add(new OpenDialogAction("/Admin/Marketing/Dialogs/EmailMarketing/Flows/EditFolder?NodeId={Id}&name=" + HttpUtility.UrlEncode(folder.Name))
                 {
                     Title = Translator.Translate("Edit folder"),
-                    Icon = KnownIcon.Bold,
+                    Icon = KnownIcon.Edit,
                     OnSubmitted = new RefreshNavigatorNodeAction("Marketing", MarketingNavigator.GetNodeIdFromPath(parentPath)) { ForceExpandNode = true, ChildNodeToSelect = "{NodeId}" }
                 });
             }

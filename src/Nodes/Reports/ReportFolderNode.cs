@@ -36,7 +36,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
                 actions.Add(new SeparatorAction());
             }
 
-            if (HasAccess(PermissionLevel.Read))
+            if (HasAccess(PermissionLevel.Edit))
             {
                 string parentNodeId = ReportRootNode.GetPeportNodeId(path, String.Empty);
 

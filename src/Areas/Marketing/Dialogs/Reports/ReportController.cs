@@ -76,9 +76,14 @@ namespace Norrovia.Management.Marketing.Dialogs.Reports
         [Route("EditFolder")]
         public ActionResult EditFolder(FolderDialogModel model)
         {
+            model.Name = ReplaceCharacters("folder", model.Name, out var warnings);
             if (string.IsNullOrEmpty(model.Name))
             {
                 ModelState.AddModelError("Name", Translator.Translate("Required"));
+            }
+            else if (warnings.Any())
+            {
+                ModelState.AddModelError("Name", string.Join("\r\n", warnings));
             }
             else if (!IsInsideReportsFolder(model.Folder + "/" + model.OldName, 1) || !IsInsideReportsFolder(model.Folder + "/" + model.Name, 1))
             {

@@ -51,7 +51,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
         public static OpenScreenAction NewEmailAction(int? folderId,int topFolderId)
         {
-            return new OpenScreenAction($"/Admin/Module/OMC/Emails/EmailTypeSelect.aspx?&topFolderId={topFolderId}")
+            return new OpenScreenAction($"/Admin/Module/OMC/Emails/EmailTypeSelect.aspx?folderId={folderId}&topFolderId={topFolderId}")
             {
                 Title = DwTranslator.Translate("Create new email"),
                 Icon = KnownIcon.AngleDoubleRight

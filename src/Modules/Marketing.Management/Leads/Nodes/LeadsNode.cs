@@ -71,9 +71,9 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
                 Ancestors = new []
                 {
                     MarketingNavigator.GetNodeIdFromPath("LEADS"),
-                    MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath("LEADS", "States")),
+                    MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.GetParentPath(path)),
                     Id
-                }
+                }.Distinct().ToArray()
             };
             DefaultAction = defaultAction;
         }

@@ -266,10 +266,9 @@ namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
         {
             var model = new EmailDialogModel() { Title = Translator.Translate("Select Email") };
 
-            if (emailId.HasValue && emailId.Value > 0)
+            var email = emailId.HasValue && emailId.Value > 0 ? Email.GetEmailById(emailId.Value) : null;
+            if (email != null)
             {
-                var email = Email.GetEmailById(emailId.Value);
-
                 var nodeId = MarketingNavigator.GetNodeIdFromPath(EmailFolderNode.MakePath(email.FolderId, email.TopFolderId));
                 model.FolderNode = nodeId;
                 model.SelectedEmailId = email.ID.ToString();
