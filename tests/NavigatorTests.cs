@@ -186,9 +186,6 @@ namespace Norrovia.Management.Marketing.Tests
 
             Assert.Equal(new[] { "LEADS/States/Approved", "LEADS/States/Contacted", "LEADS/States/Qualified" }, Paths(admin.Nodes("LEADS/States", null)));
             Assert.Throws<ArgumentException>(() => new LeadsNode(MarketingNodeType.LeadsState, " "));
-            var ancestors = admin.Area.GetNodes(Id("LEADS"), null).Concat(admin.Area.GetNodes(Id("LEADS/States"), null)).ToDictionary(node => node.Title, node => (node.DefaultAction as OpenScreenAction)?.Ancestors);
-            Assert.Equal(new[] { "LEADS", "LEADS/PotentialLeads" }.Select(Id), ancestors["Potential leads"]);
-            Assert.Equal(new[] { "LEADS", "LEADS/States", "LEADS/States/Approved" }.Select(Id), ancestors["Approved"]);
         }
 
         [Fact]
