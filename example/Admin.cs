@@ -43,20 +43,22 @@ namespace Norrovia.Management.Marketing.Example
         {
             var words = commandLine.Trim().Split(new[] { ' ' }, 4, StringSplitOptions.RemoveEmptyEntries);
             string Word(int index) => words.Length > index ? words[index] : null;
+            // A PATH or URL left out is the root, as for nodes.
+            var target = Word(1) ?? "/";
             switch (words[0])
             {
                 case "area":
                     return DescribeArea();
                 case "nodes":
-                    return Nodes(Word(1), Word(2));
+                    return Nodes(target, Word(2));
                 case "actions":
-                    return Actions(Word(1) ?? "/");
+                    return Actions(target);
                 case "items":
-                    return Items(Word(1) ?? "/", Word(2), Word(3));
+                    return Items(target, Word(2), Word(3));
                 case "get":
-                    return Request("GET", Word(1) ?? "/", null);
+                    return Request("GET", target, null);
                 case "post":
-                    return Request("POST", Word(1) ?? "/", Word(2));
+                    return Request("POST", target, Word(2));
                 default:
                     return "unknown command: " + words[0] + "\n";
             }
