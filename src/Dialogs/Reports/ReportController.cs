@@ -58,7 +58,7 @@ namespace Norrovia.Management.Marketing.Dialogs.Reports
 
             if (ModelState.IsValid)
             {
-                model.NodeId = ReportRootNode.GetPeportNodeId(model.Folder, model.Name);
+                model.NodeId = ReportRootNode.GetReportNodeId(model.Folder, model.Name);
                 return new ModalActionResult("Submitted", model);
             }
 
@@ -103,7 +103,7 @@ namespace Norrovia.Management.Marketing.Dialogs.Reports
 
             if (ModelState.IsValid)
             {
-                model.NodeId = ReportRootNode.GetPeportNodeId(model.Folder, model.Name);
+                model.NodeId = ReportRootNode.GetReportNodeId(model.Folder, model.Name);
                 return new ModalActionResult("Submitted", model);
             }
 

@@ -17,7 +17,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
 
         public ReportFolderNode(string path, string name) : base($"{PermissionId}/{(String.IsNullOrEmpty(path) ? name : path + "/" + name)}", "Marketing", true)
         {
-            Id = ReportRootNode.GetPeportNodeId(path, name);
+            Id = ReportRootNode.GetReportNodeId(path, name);
             Title = name;
             HasNodes = ReportRootNode.CheckChildren(MarketingNavigator.MakePath(path, name));
             Actions = GetActions(path, name);
@@ -38,7 +38,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
 
             if (HasAccess(PermissionLevel.Edit))
             {
-                string parentNodeId = ReportRootNode.GetPeportNodeId(path, String.Empty);
+                string parentNodeId = ReportRootNode.GetReportNodeId(path, String.Empty);
 
                 actions.Add(new OpenDialogAction("/Admin/Marketing/Dialogs/Reports/EditFolder?folder=" + HttpUtility.UrlEncode(path) + "&oldName=" + HttpUtility.UrlEncode(name))
                 {
@@ -66,7 +66,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
         private static Core.UI.Actions.Action DeleteFolderAction(string path, string name)
         {
             string message = Translator.Translate("Are you sure you want to delete %%?", "%%", name);
-            string parentNodeId = ReportRootNode.GetPeportNodeId(path, String.Empty);
+            string parentNodeId = ReportRootNode.GetReportNodeId(path, String.Empty);
             RefreshNavigatorNodeAction refreshAction = new RefreshNavigatorNodeAction("Marketing", parentNodeId)
             {
                 ChildNodeToSelect = parentNodeId,

@@ -11,10 +11,10 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
     {
         public ReportNode(string path, string name)
         {
-            var explodedName = name.LastIndexOf('.');
-            var title = explodedName > 0 ? name.Substring(0, explodedName) : name;
+            var extensionIndex = name.LastIndexOf('.');
+            var title = extensionIndex > 0 ? name.Substring(0, extensionIndex) : name;
 
-            Id = ReportRootNode.GetPeportNodeId(path, name);
+            Id = ReportRootNode.GetReportNodeId(path, name);
             Title = title;
             Actions = GetActions(path, name);
             HasActions = true;
@@ -46,7 +46,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
         public static Core.UI.Actions.Action DeleteReportAction(string path, string name)
         {
             string message = Translator.Translate("Are you sure you want to delete %%?", "%%", name);
-            string parentNodeId = ReportRootNode.GetPeportNodeId(path, string.Empty);
+            string parentNodeId = ReportRootNode.GetReportNodeId(path, string.Empty);
             RefreshNavigatorNodeAction refreshAction = new RefreshNavigatorNodeAction("Marketing", parentNodeId)
             {
                 ChildNodeToSelect = parentNodeId,

@@ -20,7 +20,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
         {
             string title = Translator.Translate("Reports");
 
-            Id = GetPeportNodeId(string.Empty, string.Empty);
+            Id = GetReportNodeId(string.Empty, string.Empty);
             Title = title;
             Icon = Core.UI.Icons.KnownIcon.Googleanalytics;
             HasNodes = CheckChildren(string.Empty);
@@ -82,7 +82,7 @@ namespace Norrovia.Management.Marketing.Nodes.Reports
             return reportService.GetSubFolders().Any() || reportService.GetAll().Any();
         }
 
-        public static string GetPeportNodeId(string path, string name)
+        public static string GetReportNodeId(string path, string name)
         {
             if (string.IsNullOrEmpty(path) && string.IsNullOrEmpty(name))
             {
