@@ -35,8 +35,8 @@ namespace Norrovia.Management.Marketing
     [NavigatorAttribute(SystemName)]
     public class MarketingNavigator : INavigator, INavigatorWithGrid
     {
-        internal static readonly bool IsDw95OrGreater = Version.HasNorroviaVersion(9, 5, 0, 0);
-        internal static readonly bool IsDw98OrGreater = Version.HasNorroviaVersion(9, 8, 0, 0);
+        internal static readonly bool IsNorrovia95OrGreater = Version.HasNorroviaVersion(9, 5, 0, 0);
+        internal static readonly bool IsNorrovia98OrGreater = Version.HasNorroviaVersion(9, 8, 0, 0);
         public const string SystemName = "Marketing";
         public static readonly string NodePathSeparator = Norrovia.Analytics.Model.ModelIdentity.UniqueIDSeparator.ToString();
         public const string EmailMarketingRootNodeId = "EMAIL";
@@ -669,7 +669,7 @@ namespace Norrovia.Management.Marketing
 
             if ((selectMode ?? MarketingNodeType.EmailTopFolder).HasFlag(MarketingNodeType.EmailTopFolder))
             {
-                if (IsDw95OrGreater)
+                if (IsNorrovia95OrGreater)
                 {
                     nodes.Add(new EmailTopLevelFoldersRootNode());
                 }
@@ -678,11 +678,11 @@ namespace Norrovia.Management.Marketing
                     nodes.AddRange(GetEmailTopFolders(topFolders, selectMode));
                 }
             }
-            if (IsDw95OrGreater && (selectMode ?? MarketingNodeType.EmailAutomationRoot).HasFlag(MarketingNodeType.EmailAutomationRoot) && CheckEmailAccess("emailfolder", EmailAutomationRootNode.PermissionId))
+            if (IsNorrovia95OrGreater && (selectMode ?? MarketingNodeType.EmailAutomationRoot).HasFlag(MarketingNodeType.EmailAutomationRoot) && CheckEmailAccess("emailfolder", EmailAutomationRootNode.PermissionId))
             {
                 nodes.Add(new EmailAutomationRootNode());
             }
-            if (IsDw98OrGreater && (selectMode ?? MarketingNodeType.EmailRoot).HasFlag(MarketingNodeType.EmailRoot))
+            if (IsNorrovia98OrGreater && (selectMode ?? MarketingNodeType.EmailRoot).HasFlag(MarketingNodeType.EmailRoot))
             {
                 nodes.Add(new FlowsRootNode());
             }
@@ -695,7 +695,7 @@ namespace Norrovia.Management.Marketing
                 }
             }
 
-            if (IsDw95OrGreater)
+            if (IsNorrovia95OrGreater)
             {
                 var loggedInUser = Norrovia.Security.UserManagement.User.GetCurrentUser();
                 if (loggedInUser.IsAdmin || loggedInUser.IsAngel)

@@ -7,7 +7,7 @@ using Norrovia.Management.Actions;
 using Norrovia.Management.Common;
 using Norrovia.Security.Permissions;
 using CoreUiActions = Norrovia.Core.UI.Actions;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 
 namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 {
@@ -21,7 +21,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public EmailAutomationFolderActiveNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
-            Title = DwTranslator.Translate("Active");
+            Title = Translator.Translate("Active");
             Icon = KnownIcon.FileType7;
             HasNodes = false;
 

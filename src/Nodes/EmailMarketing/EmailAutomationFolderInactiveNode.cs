@@ -4,7 +4,7 @@ using Norrovia.Core.UI.Icons;
 using Norrovia.Management.Actions;
 using Norrovia.Management.Common;
 using CoreUiActions = Norrovia.Core.UI.Actions;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 
 namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 {
@@ -18,7 +18,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public EmailAutomationFolderInactiveNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
-            Title = DwTranslator.Translate("Inactive");
+            Title = Translator.Translate("Inactive");
             Icon = KnownIcon.FileType7;
             HasNodes = false;
 

@@ -3,7 +3,7 @@ using Norrovia.Core.UI.Icons;
 using Norrovia.Management.Actions;
 using Norrovia.Management.Common;
 using CoreUiActions = Norrovia.Core.UI.Actions;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 
 namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 {
@@ -17,7 +17,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         public EmailAutomationRootNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(NodePath);
-            Title = DwTranslator.Translate("Automation");
+            Title = Translator.Translate("Automation");
             Icon = KnownIcon.NewsLetter;
             HasNodes = true;
 

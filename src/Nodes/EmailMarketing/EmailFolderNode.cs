@@ -8,7 +8,7 @@ using NewsletterApi = Norrovia.EmailMarketing;
 using Norrovia.Management.Actions;
 using Norrovia.Management.Common;
 using Norrovia.Security.Permissions;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 {
     public class EmailFolderNode : PermissionNode
@@ -43,7 +43,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 string editFolderUrl = "/Admin/Marketing/Dialogs/EmailMarketing/EditFolder?NodeId={Id}&name=" + HttpUtility.UrlEncode(folder.Name);
                 actions.Add(new OpenDialogAction((editFolderUrl))
                 {
-                    Title = DwTranslator.Translate("Edit folder"),
+                    Title = Translator.Translate("Edit folder"),
                     Icon = KnownIcon.PencilEditSquare,
                     OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, MarketingNavigator.GetNodeIdFromPath(path))
                     {
@@ -66,7 +66,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
         private static Action DeleteEmailFolderAction(string parentPath, NewsletterApi.EmailFolder folder)
         {
-            string msg = DwTranslator.Translate("Are you sure you want to delete %%?", "%%", folder.Name);
+            string msg = Translator.Translate("Are you sure you want to delete %%?", "%%", folder.Name);
             string parentNodeId = MarketingNavigator.GetNodeIdFromPath(parentPath);
 
             var refreshNavigatorAction = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, parentNodeId)
@@ -97,7 +97,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             const string createFolderUrl = "/Admin/Marketing/Dialogs/EmailMarketing/CreateFolder?NodeId={Id}";
             return new OpenDialogAction(createFolderUrl)
             {
-                Title = DwTranslator.Translate("Create new folder"),
+                Title = Translator.Translate("Create new folder"),
                 Icon = KnownIcon.AngleDoubleRight,
                 OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, entry)
                 {

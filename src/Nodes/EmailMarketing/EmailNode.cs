@@ -6,7 +6,7 @@ using Norrovia.Security.Permissions;
 using CoreNodes = Norrovia.Core.UI;
 using CoreUiActions = Norrovia.Core.UI.Actions;
 using NewsletterApi = Norrovia.EmailMarketing;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 
 namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 {
@@ -21,7 +21,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
         public static Action DeleteEmailAction(Action refreshList)
         {
-            return new ConfirmMessageAction(DwTranslator.Translate("Are you sure you want to delete the selected mail(s)?"))
+            return new ConfirmMessageAction(Translator.Translate("Are you sure you want to delete the selected mail(s)?"))
             {
                 Title = "Delete email",
                 Icon = KnownIcon.TrashEmptyAlt,
@@ -53,7 +53,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         {
             return new OpenScreenAction($"/Admin/Module/OMC/Emails/EmailTypeSelect.aspx?folderId={folderId}&topFolderId={topFolderId}")
             {
-                Title = DwTranslator.Translate("Create new email"),
+                Title = Translator.Translate("Create new email"),
                 Icon = KnownIcon.AngleDoubleRight
             };
         }
@@ -63,7 +63,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             const string moveEmailUrl = "/Admin/Marketing/Dialogs/EmailMarketing/MoveEmail?ID={ids}";
             return new OpenDialogAction(moveEmailUrl)
             {
-                Title = DwTranslator.Translate("Move Email"),
+                Title = Translator.Translate("Move Email"),
                 Icon = KnownIcon.MoveHorizontally,
                 OnSubmitted = refreshList
             };
@@ -97,7 +97,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
             return new OpenDialogAction(url)
             {
-                Title = DwTranslator.Translate("Save as template"),
+                Title = Translator.Translate("Save as template"),
                 OnSubmitted = RefreshEmailListAction(NewsletterApi.EmailFolder.EmailsMessageFolderIDMyTemplates, NewsletterApi.EmailFolder.EmailsMessageFolderIDMyTemplates, true)
             };
         }

@@ -37,7 +37,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             List<Action> actions = new List<Action>();
             bool shouldAppendSeparator = false;
 
-            if (!MarketingNavigator.IsDw95OrGreater && HasAccess(Security.Permissions.PermissionLevel.Create))
+            if (!MarketingNavigator.IsNorrovia95OrGreater && HasAccess(Security.Permissions.PermissionLevel.Create))
             {
                 shouldAppendSeparator = true;
                 actions.Add(EmailTopLevelFoldersRootNode.GetNewTopFolderAction());

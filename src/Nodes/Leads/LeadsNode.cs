@@ -5,7 +5,7 @@ using Norrovia.Core.UI.Icons;
 using Norrovia.Management.Actions;
 using Norrovia.Management.Common;
 using CoreUiActions = Norrovia.Core.UI.Actions;
-using DwTranslator = Norrovia.SystemTools.Translator;
+using Translator = Norrovia.SystemTools.Translator;
 
 namespace Norrovia.Management.Marketing.Nodes.Leads
 {
@@ -32,7 +32,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
             switch (nodeType)
             {
                 case MarketingNodeType.LeadsApprovedLeads:
-                    title = DwTranslator.Translate(ApprovedLeads);
+                    title = Translator.Translate(ApprovedLeads);
                     path = MarketingNavigator.MakePath("LEADS", "States", ApprovedLeads);
                     query = "?State=Approved";
                     icon = KnownIcon.LeadApproved;
@@ -42,17 +42,17 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
                     {
                         throw new ArgumentException("State cannot be empty", nameof(state));
                     }                  
-                    title = DwTranslator.Translate(state);
+                    title = Translator.Translate(state);
                     path = MarketingNavigator.MakePath("LEADS", "States", state);
                     query = "?State=" + HttpUtility.UrlEncode(state);
                     icon = KnownIcon.LeadApproved;
                     break;       
                 case MarketingNodeType.LeadsPotentialLeads:
-                    title = DwTranslator.Translate("Potential leads");
+                    title = Translator.Translate("Potential leads");
                     path = MarketingNavigator.MakePath("LEADS", PotentialLeads);
                     break;
                 case MarketingNodeType.LeadsNotLeads:
-                    title = DwTranslator.Translate("Not leads");
+                    title = Translator.Translate("Not leads");
                     path = MarketingNavigator.MakePath("LEADS", NotLeads);
                     query = "?NotLeads=true";
                     break;
@@ -108,7 +108,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
         public LeadStatesRootNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath("LEADS", NodeSystemName));
-            Title = DwTranslator.Translate("Lead states");
+            Title = Translator.Translate("Lead states");
             Icon = KnownIcon.LeadApproved;
 	        HasNodes = true;
 
@@ -142,7 +142,7 @@ namespace Norrovia.Management.Marketing.Nodes.Leads
         public ExcludedCompaniesNode() : base(PermissionId, MarketingNavigator.SystemName)
         {
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath("LEADS", NodeSystemName));
-            Title = DwTranslator.Translate("Excluded companies");
+            Title = Translator.Translate("Excluded companies");
             Icon = KnownIcon.Ban;
 	        HasNodes = false;
 
