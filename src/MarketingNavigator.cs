@@ -804,7 +804,7 @@ namespace Norrovia.Management.Marketing
             {
                 var fragments = SplitPathToFragments(path).Skip(1).ToArray();
                 var topFolderId = Converter.ToInt32(fragments.First());
-                int folderId = -1;
+                int folderId = EmailFolder.EmailsMessageFolderIDAll;
                 bool excludeSystemFolders = true;
 
                 if (!EmailTopLevelFolderNode.IsTopLevelFolder(path))
@@ -814,7 +814,7 @@ namespace Norrovia.Management.Marketing
                 }
                 else
                 {
-                    if (topFolderId == -1 || IsPath(path, EmailTopLevelFoldersRootNode.NodePath))
+                    if (topFolderId == AllNodeId || IsPath(path, EmailTopLevelFoldersRootNode.NodePath))
                     {
                         excludeSystemFolders = false;
                     }

@@ -10,7 +10,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     public class EmailTemplatesNode : PermissionNode
     {
         private static readonly string PermissionId = "Marketing/EMAIL/TEMPLATES";
-        internal static readonly string TemplatesNodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, (-2).ToString());
+        internal static readonly string TemplatesNodePath = MarketingNavigator.MakePath(MarketingNavigator.EmailMarketingRootNodeId, MarketingNavigator.AllTemplatesNodeId.ToString());
 
         public EmailTemplatesNode() : base(PermissionId, "Marketing",  true)
         {
@@ -20,7 +20,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             HasNodes = false;
             Actions = GetPermissionAction();
             HasActions = Actions.Any();
-            string url = string.Format("/Admin/Module/OMC/Emails/EmailsList.aspx?folderId={0}&AllEmailTemplates=true&topFolderId={1}", -2, -2);
+            string url = string.Format("/Admin/Module/OMC/Emails/EmailsList.aspx?folderId={0}&AllEmailTemplates=true&topFolderId={1}", EmailFolder.EmailsMessageFolderIDMyTemplates, EmailFolder.EmailsMessageFolderIDMyTemplates);
             var screenAction = new OpenScreenAction(url)
             {
                 Ancestors = new string[] { MarketingNavigator.EmailMarketingRootNodeId, Id }
