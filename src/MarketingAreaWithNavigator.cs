@@ -84,7 +84,7 @@ namespace Norrovia.Management.Marketing
                 {
                     List<Norrovia.Core.UI.Actions.Action> actions = new List<Norrovia.Core.UI.Actions.Action>();
 
-                    var permissionAction = ManagerHelper.GetPermissionAction((IArea)this);
+                    var permissionAction = ManagerHelper.GetPermissionAction(this);
                     if (permissionAction != null)
                     {
                         actions.Add(permissionAction);

@@ -41,7 +41,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             if (HasAccess(PermissionLevel.Edit))
             {
                 string editFolderUrl = "/Admin/Marketing/Dialogs/EmailMarketing/EditFolder?NodeId={Id}&name=" + HttpUtility.UrlEncode(folder.Name);
-                actions.Add(new OpenDialogAction((editFolderUrl))
+                actions.Add(new OpenDialogAction(editFolderUrl)
                 {
                     Title = Translator.Translate("Edit folder"),
                     Icon = KnownIcon.PencilEditSquare,

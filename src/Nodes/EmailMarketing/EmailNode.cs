@@ -3,6 +3,7 @@ using Norrovia.Core.UI.Actions;
 using Norrovia.Core.UI.Icons;
 using Norrovia.Management.Actions;
 using Norrovia.Security.Permissions;
+using System.Linq;
 using CoreNodes = Norrovia.Core.UI;
 using CoreUiActions = Norrovia.Core.UI.Actions;
 using NewsletterApi = Norrovia.EmailMarketing;
@@ -78,7 +79,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             {
                 ancestors.Insert(0, MarketingNavigator.GetNodeIdFromPath(path));
             }
-            if (System.Linq.Enumerable.Any(ancestors))
+            if (ancestors.Any())
             {
                 ancestors.Insert(1, MarketingNavigator.GetNodeIdFromPath(EmailTopLevelFoldersRootNode.NodePath));
             }
