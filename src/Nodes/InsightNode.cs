@@ -31,9 +31,7 @@ namespace Norrovia.Management.Marketing.Nodes
         {
             List<Action> actions = new List<Action>();
 
-            bool renewAction = false;
-
-            actions.AddRange(base.GetPermissionAction(renewAction: renewAction));
+            actions.AddRange(base.GetPermissionAction(renewAction: false));
 
             return actions;
         }

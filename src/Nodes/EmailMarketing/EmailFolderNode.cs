@@ -15,14 +15,9 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
     {
         public EmailFolderNode(string path, NewsletterApi.EmailFolder folder) : base(folder)
         {
-            var emailsCount = folder.EmailsCount;
-            bool hasChildFolders = folder.HasChildFolders;
-
-            string title = $"{folder.Name} ({emailsCount})";
-
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath(path, folder.ID.ToString()));
-            Title = title;
-            HasNodes = hasChildFolders;
+            Title = $"{folder.Name} ({folder.EmailsCount})";
+            HasNodes = folder.HasChildFolders;
             Actions = GetActions(folder, path);
             HasActions = Actions.Any();
             Icon = KnownIcon.FileType7;

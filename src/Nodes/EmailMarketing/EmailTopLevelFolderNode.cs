@@ -26,8 +26,7 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             Actions = GetActions();
             HasActions = Actions.Any();
 
-            OpenChildNodesScreenAction openChildNodesAction = new OpenChildNodesScreenAction("Marketing", Id, Title);
-            base.DefaultAction = openChildNodesAction;
+            DefaultAction = new OpenChildNodesScreenAction("Marketing", Id, Title);
         }
 
         private IEnumerable<Action> GetActions()

@@ -24,10 +24,8 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
                 hasNodes = Flows.GetFlows(folder.Id).Any();
             }
 
-            string title = folder.Name;
-
             this.Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath(path, folder.Id.ToString()));
-            this.Title = title;
+            this.Title = folder.Name;
             HasNodes = hasNodes;
             Actions = GetActions(path, folder);
             HasActions = Actions.Any();
@@ -99,8 +97,6 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
         internal static FlowFolder CreateFolder(string path, string folderName)
         {
             string[] pathFragments = MarketingNavigator.SplitPathToFragments(path).Skip(1).ToArray();
-            int parentTopFolder = Core.Converter.ToInt32(pathFragments.First());
-
             int? parentFolderId = null;
             if (!EmailTopLevelFolderNode.IsTopLevelFolder(path))
             {

@@ -16,9 +16,8 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
 
         internal FlowNode(string path, Flow flow) : base(flow)
         {
-            var flowName = flow.Name;
             Id = MarketingNavigator.GetNodeIdFromPath(MarketingNavigator.MakePath(path, Prefix, flow.Id.ToString()));
-            Title = flowName;
+            Title = flow.Name;
             HasNodes = false;
             Actions = GetActions(path, flow);
             HasActions = Actions.Any();
