@@ -568,7 +568,7 @@ namespace Norrovia.Management.Marketing
 
             var fragments = SplitPathToFragments(path).Skip(1).ToArray();
             var nodesList = new List<Node>();
-            var topFolderId = Converter.ToInt32(fragments.Last());
+            var parentFolderId = Converter.ToInt32(fragments.Last());
             if (EmailTopLevelFolderNode.IsTopLevelFolder(path))
             {
                 var folders = EmailFolder.GetEmailsFoldersByTopFolderId(Converter.ToInt32(fragments.First()));
@@ -615,7 +615,7 @@ namespace Norrovia.Management.Marketing
             {
                 if ((selectMode ?? MarketingNodeType.EmailFolder).HasFlag(MarketingNodeType.EmailFolder))
                 {
-                    var childFolders = EmailFolder.GetEmailsFoldersByParentId(topFolderId);
+                    var childFolders = EmailFolder.GetEmailsFoldersByParentId(parentFolderId);
                     foreach (var childFolder in childFolders)
                     {
                         nodesList.Add(new EmailFolderNode(path, childFolder));

@@ -148,14 +148,14 @@ namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
             {
                 var path = MarketingNavigator.GetPathFromNodeId(model.Selected);
                 var pathFragments = MarketingNavigator.SplitPathToFragments(path).Skip(1); // first fragment is always 'root'
-                var folderTopFolderPathId = Converter.ToInt32(pathFragments.First());
+                var topFolderId = Converter.ToInt32(pathFragments.First());
 
                 int folderId = 0;
                 if (!EmailTopLevelFolderNode.IsTopLevelFolder(path))
                 {
                     folderId = Converter.ToInt32(pathFragments.Last());
                 }
-                MoveEmail(Request["ID"], folderId, folderTopFolderPathId);
+                MoveEmail(Request["ID"], folderId, topFolderId);
 
                 //// close the dialog
                 return new ModalActionResult("Submitted", model);

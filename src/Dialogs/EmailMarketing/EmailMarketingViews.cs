@@ -95,9 +95,9 @@ namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
                 nodeId = dialogModel.FolderNode;
 
                 expandPath = new System.Collections.Generic.List<string>();
-                var listaPath = MarketingNavigator.SplitPathToFragments(MarketingNavigator.GetPathFromNodeId(nodeId));
+                var pathFragments = MarketingNavigator.SplitPathToFragments(MarketingNavigator.GetPathFromNodeId(nodeId));
                 var pathStep = "";
-                foreach (var path in listaPath)
+                foreach (var path in pathFragments)
                 {
                     pathStep = MarketingNavigator.MakePath(pathStep, path);
                     expandPath.Add(MarketingNavigator.GetNodeIdFromPath(pathStep));

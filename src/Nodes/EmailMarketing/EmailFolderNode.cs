@@ -87,14 +87,14 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             };
         }
 
-        internal static Action CreateFolderAction(string entry)
+        internal static Action CreateFolderAction(string nodeId)
         {
             const string createFolderUrl = "/Admin/Marketing/Dialogs/EmailMarketing/CreateFolder?NodeId={Id}";
             return new OpenDialogAction(createFolderUrl)
             {
                 Title = Translator.Translate("Create new folder"),
                 Icon = KnownIcon.AngleDoubleRight,
-                OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, entry)
+                OnSubmitted = new RefreshNavigatorNodeAction(MarketingNavigator.SystemName, nodeId)
                 {
                     ForceExpandNode = true,
                     ChildNodeToSelect = "{NodeId}",

@@ -79,13 +79,13 @@ namespace Norrovia.Management.Marketing.Nodes.EmailMarketing
             };
         }
 
-        internal static Action CreateFolderAction(string entry)
+        internal static Action CreateFolderAction(string nodeId)
         {
             return new OpenDialogAction("/Admin/Marketing/Dialogs/EmailMarketing/Flows/CreateFolder?NodeId={Id}")
             {
                 Title = Translator.Translate("Create new folder"),
                 Icon = KnownIcon.KnowledgebaseAdd,
-                OnSubmitted = new RefreshNavigatorNodeAction("Marketing", entry)
+                OnSubmitted = new RefreshNavigatorNodeAction("Marketing", nodeId)
                 {
                     ForceExpandNode = true,
                     ChildNodeToSelect = "{NodeId}",
