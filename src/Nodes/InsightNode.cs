@@ -15,15 +15,13 @@ namespace Norrovia.Management.Marketing.Nodes
         private static readonly string PermissionId = "Marketing/INSIGHTS";
         public InsightNode() : base(PermissionId, "Marketing", true)
         {
-            string translation = Translator.Translate("Insights");
             Id = MarketingNavigator.GetNodeIdFromPath("INSIGHTS");
-            Title = translation;
+            Title = Translator.Translate("Insights");
             Icon = Core.UI.Icons.KnownIcon.Googleanalytics;
             HasNodes = false;
             Actions = GetActions();
             HasActions = Actions.Any();
 
-            DefaultAction = new OpenChildNodesScreenAction("Marketing", Id, translation);
             DefaultAction = new Management.Actions.OpenScreenAction("/Admin/Module/OMC/Reports/ViewInsights.aspx");
         }
 
