@@ -24,7 +24,7 @@ namespace Norrovia.Management.Marketing.Dialogs.EmailMarketing
     [RoutePrefix("Marketing/Dialogs/EmailMarketing")]
     public class EmailMarketingController : Controller
     {
-        #region Email folder (MailFolderNode)
+        #region Email folder (EmailFolderNode)
 
         /// <summary>
         /// New folder dialog
